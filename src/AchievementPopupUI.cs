@@ -29,7 +29,7 @@ public class AchievementPopupUI : MonoBehaviour, IAchievementHandler
 		title.text = achievement.Title;
 		
 		// Play popup sound
-		if (_settings.Sound != SoundLevel.Off)
+		if (_settings.Sound != SoundLevel.None)
 			_source.Play();
 	}
 	

@@ -240,8 +240,7 @@ public class MainMenuUI : MonoBehaviour, IAuthenticationHandler
         _settings.ShareScores = nameScoreToggle.isOn;
         _settings.ShareScoresConsent = true;
         _settings.Save();
-        Platform.CurrentAccount().SetName(nameField.text);
-        smallHeaderName.text = nameField.text;
+        smallHeaderName.text = Platform.CurrentAccount().SetName(nameField.text);
         namePopup.SetActive(false);
     }
 

@@ -216,7 +216,7 @@ public class Settings
 		_tutorial = 0;
 
 		// Save values
-		PlayerPrefs.Save();
+		Save();
 	}
 
 	private void Load()

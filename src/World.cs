@@ -204,7 +204,7 @@ public class World : MonoBehaviour
             weather.Reset(rainy: false);
             if (_bloom)
             {
-                _bloom.active = _settings.RenderQuality != QualityLevel.OFF;
+                _bloom.active = _settings.RenderQuality != QualityLevel.Low;
             }
 
             if (_vignette)
@@ -234,7 +234,7 @@ public class World : MonoBehaviour
 
         public void PlayJump(Vector3 position, int index)
         {
-            if (_settings.RenderQuality == QualityLevel.OFF)
+            if (_settings.RenderQuality == QualityLevel.Low)
             {
                 return;
             }
@@ -482,7 +482,7 @@ public class World : MonoBehaviour
                 {
                     for (int j = 0; j < blocks.Length; j++)
                     {
-                        if (weather.Rainy && _settings.RenderQuality != QualityLevel.OFF)
+                        if (weather.Rainy && _settings.RenderQuality != QualityLevel.Low)
                         {
                             blocks[j].rain.Play();
                         }

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>The "Menu" scene, as its scene file would hold it.</summary>
+public static class MenuScene
+{
+    public static void Build()
+    {
+    }
+}
