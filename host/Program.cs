@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Globalization;
 using System.IO;
 using System.Text;
@@ -196,9 +198,15 @@ public static class Program
         {
             text.Append(' ', depth * 2).Append(go.name).Append(Describe(go)).Append('\n');
         }
+        // Top to bottom as on screen: siblings by height, rows placed by their y among them.
+        List<Transform> children = new List<Transform>();
         for (int i = 0; i < go.transform.childCount; i++)
         {
-            Show(go.transform.GetChild(i).gameObject, ui ? depth + 1 : depth, text);
+            children.Add(go.transform.GetChild(i));
+        }
+        foreach (Transform child in children.OrderByDescending(c => c.localPosition.y))
+        {
+            Show(child.gameObject, ui ? depth + 1 : depth, text);
         }
     }
 
