@@ -48,7 +48,8 @@ public static class GameScene
         volume.profile.components.Add(new Bloom());
         world.volume = volume;
 
-        // Entries in threshold order: a roll up to 0.1 gives a shield, anything else a mango.
+        // Pickup entries in threshold order: a roll up to 0.1 gives a shield, any other a mango.
+        GameObject shieldHint = Hint("ShieldHint", "Shields protect you from obstacles", 5);
         Assets assets = new Assets
         {
             spaceHint = Hint("SpaceHint", "Press space to jump", 1),
@@ -59,9 +60,11 @@ public static class GameScene
             obstacles = new[] { Obstacle("Boulder", 0.45f), Obstacle("Stump", 0.4f) },
             pickups = new[]
             {
-                new PickupEntry { prefab = PickupPrefab("ShieldPickup", 0, 5f, Hint("ShieldHint", "Shields protect you from obstacles", 5), 5), probability = 0.1f },
+                new PickupEntry { prefab = PickupPrefab("ShieldPickup", 0, 5f, shieldHint, 5), probability = 0.1f },
                 new PickupEntry { prefab = PickupPrefab("Mango", 3, 0f, null, 0), probability = 1f }
             },
+            // Two types allowed on cliffs (cliff 0), so Decorations.Generate always finds one unlike
+            // the last that fits any column.
             decorations = new[] { Decoration("Tree", 4f, 0.3f, 0), Decoration("Bush", 2.5f, 0.2f, 0), Decoration("Stone", 1.5f, 0.2f, 2) }
         };
         world.prefabs = new[]
@@ -110,6 +113,9 @@ public static class GameScene
         ground.verticalScale = 8f;
         ground.cornerOffset = 0.15f;
         ground.depth = 1f;
+        // Flat runs of at least 12 columns: in the first tutorial run block 1's forced step then
+        // comes once, at column 5 (x 21), with one space hint; a shorter run would repeat the
+        // forced step, and its hint, on every later column of the block.
         ground.minLength = 12;
         ground.maxStep = 1;
         ground.materialNormal = Make.Material("ground");
@@ -174,8 +180,9 @@ public static class GameScene
     }
 
     /// <summary>
-    /// Jumps: 10 up against 30 down peak at 1.67 steps after 0.33 s and stay above half a step
-    /// (cliffBuffer) for 0.56 s, which clears a one-step wall and an obstacle at speed 5 to 8.
+    /// A jump (10 up, 30 down) peaks at about 1.6 after 0.33 s: it stays above half a step
+    /// (cliffBuffer) for about 0.55 s, enough to climb a one-step wall, and lifts the player's
+    /// sphere clear of an obstacle's for 0.25 s (speed 4.25) to 0.36 s (speed 8) of key timing.
     /// </summary>
     static Player MakePlayer()
     {
@@ -260,45 +267,48 @@ public static class GameScene
         GameUI ui = canvas.GetComponent<GameUI>();
         Transform c = canvas.transform;
 
-        // Heads-up display; three taps on the score frame show the frame rate.
+        // Laid out on a 1920 x 1080 canvas around its centre; `show` lists siblings top to bottom.
+        // The heads-up display: three taps on the score frame show the frame rate.
         GameObject scoreFrame = Make.Ui("ScoreFrame", c, typeof(Image), typeof(Button));
+        At(scoreFrame.transform, 0f, 480f);
         scoreFrame.GetComponent<Button>().onClick.AddListener(ui.ButtonFPS);
         ui.scoreFrame = scoreFrame;
-        ui.scoreText = Make.Text("Score", scoreFrame.transform, "Score: 0");
-        ui.streakText = Make.Text("Streak", scoreFrame.transform, "0 streak");
+        ui.scoreText = At(Make.Text("Score", scoreFrame.transform, "Score: 0"), 0f, 15f);
+        ui.streakText = At(Make.Text("Streak", scoreFrame.transform, "0 streak"), 0f, -15f);
         ui.streakColorBase = Color.white;
         ui.streakColorFlash = new Color(1f, 0.77f, 0f);
         ui.streakFlashRate = 0.25f;
         ui.fpsText = Make.Hidden("FPS", c, typeof(TextMeshProUGUI), typeof(FPSCounterUI));
-        ui.fuelFrame = Make.Image("FuelFrame", c);
+        At(ui.fpsText.transform, -880f, 480f);
+        ui.fuelFrame = At(Make.Image("FuelFrame", c), 0f, 420f);
         ui.fuelBar = Make.Image("FuelBar", ui.fuelFrame.transform);
         ui.lowFuel = 5;
         ui.flashRate = 0.3f;
         ui.flashColor = new Color(1f, 0.2f, 0.1f);
-        ui.pauseButton = IconButton("Pause", c, ui.ButtonPause).gameObject;
-        ui.soundButton = IconButton("Sound", c, ui.ButtonSound).gameObject;
+        ui.pauseButton = At(IconButton("Pause", c, ui.ButtonPause), 880f, 480f).gameObject;
+        ui.soundButton = At(IconButton("Sound", c, ui.ButtonSound), 880f, 400f).gameObject;
         ui.soundImage = ui.soundButton.GetComponent<ButtonUI>().icon;
         ui.soundImages = new[] { Make.Sprite("soundNone"), Make.Sprite("soundMinimal"), Make.Sprite("soundFull") };
 
         // Pause panel.
         ui.pause = Make.Hidden("PausePanel", c);
-        Make.Text("PauseTitle", ui.pause.transform, "Paused");
-        Make.Button("Resume", ui.pause.transform, "Resume", ui.ButtonResume);
-        Make.Button("Restart", ui.pause.transform, "Restart", ui.ButtonRestart);
-        Make.Button("Quit", ui.pause.transform, "Quit", ui.ButtonQuit);
+        At(Make.Text("PauseTitle", ui.pause.transform, "Paused"), 0f, 120f);
+        At(Make.Button("Resume", ui.pause.transform, "Resume", ui.ButtonResume), 0f, 40f);
+        At(Make.Button("Restart", ui.pause.transform, "Restart", ui.ButtonRestart), 0f, -40f);
+        At(Make.Button("Quit", ui.pause.transform, "Quit", ui.ButtonQuit), 0f, -120f);
 
         // Game-over panel: a results tab and a scores tab; never shown with the pause panel.
         GameObject over = ui.gameOver = Make.Hidden("GameOver", c);
         Transform o = over.transform;
-        Make.Text("GameOverTitle", o, "Game Over");
-        ui.resultsButton = Make.Button("Results", o, "Results", ui.ButtonResults).GetComponent<ButtonUI>();
-        ui.scoresButton = Make.Button("HighScores", o, "High Scores", ui.ButtonHighScores).GetComponent<ButtonUI>();
+        At(Make.Text("GameOverTitle", o, "Game Over"), 0f, 420f);
+        ui.resultsButton = At(Make.Button("Results", o, "Results", ui.ButtonResults), -120f, 340f).GetComponent<ButtonUI>();
+        ui.scoresButton = At(Make.Button("HighScores", o, "High Scores", ui.ButtonHighScores), 120f, 340f).GetComponent<ButtonUI>();
         GameObject results = ui.gameOverResults = Make.Ui("ResultsPanel", o);
-        ui.mangoCount = Stat("Mango", "Mangoes", results.transform);
-        ui.shieldCount = Stat("Shield", "Shields", results.transform);
-        ui.clockCount = Stat("Clock", "Time", results.transform);
-        ui.scoreCount = Stat("Score", "Score", results.transform);
-        ui.tipText = Make.Text("Tip", results.transform, "");
+        ui.mangoCount = Stat("Mango", "Mangoes", results.transform, 200f);
+        ui.shieldCount = Stat("Shield", "Shields", results.transform, 140f);
+        ui.clockCount = Stat("Clock", "Time", results.transform, 80f);
+        ui.scoreCount = Stat("Score", "Score", results.transform, 20f);
+        ui.tipText = At(Make.Text("Tip", results.transform, ""), 0f, -80f);
         ui.tips = new[]
         {
             "Jump again in the air for a double jump.",
@@ -308,8 +318,8 @@ public static class GameScene
             "Tap the critter when it runs by."
         };
         ui.gameOverScores = MakeScores(o, ui);
-        Make.Button("Restart", o, "Restart", ui.ButtonRestart);
-        Make.Button("Quit", o, "Quit", ui.ButtonQuit);
+        At(Make.Button("Restart", o, "Restart", ui.ButtonRestart), -120f, -420f);
+        At(Make.Button("Quit", o, "Quit", ui.ButtonQuit), 120f, -420f);
 
         GameObject popup = Make.Ui("AchievementPopup", c, typeof(Image), typeof(AudioSource), typeof(AchievementPopupUI));
         popup.GetComponent<AudioSource>().clip = Make.Clip("achievement");
@@ -317,7 +327,8 @@ public static class GameScene
         achievement.background = popup.GetComponent<Image>();
         achievement.icon = Make.Image("AchievementIcon", popup.transform);
         achievement.title = Make.Text("AchievementTitle", popup.transform, "");
-        achievement.verticalRange = new Vector2(-150f, 40f);
+        // It slides up from below the screen's bottom edge and back.
+        achievement.verticalRange = new Vector2(-620f, -460f);
         achievement.timeMax = 2.5f;
         achievement.timeVertical = new Vector2(0.4f, 0.4f);
         return ui;
@@ -328,44 +339,58 @@ public static class GameScene
     {
         ScoreUI scores = Make.Hidden("GameOverScores", parent, typeof(ScoreUI)).GetComponent<ScoreUI>();
         Transform t = scores.transform;
-        scores.buttonPersonal = Make.Button("Personal", t, "Personal", ui.ButtonScoresLocal).GetComponent<ButtonUI>();
-        scores.buttonGlobal = Make.Button("Global", t, "Global", ui.ButtonScoresGlobal).GetComponent<ButtonUI>();
-        scores.rowTitle = Make.Text("RowTitle", t, "Date");
-        scores.scrollFrame = Make.Ui("ScrollFrame", t, typeof(ScrollRect));
-        scores.scrollUp = IconButton("ScrollUp", scores.scrollFrame.transform, scores.ScrollGlobalUp).GetComponent<ButtonUI>();
-        scores.scrollDown = IconButton("ScrollDown", scores.scrollFrame.transform, scores.ScrollGlobalDown).GetComponent<ButtonUI>();
-        GameObject spinner = scores.loadingSpinner = Make.Hidden("Spinner", t, typeof(SpinnerUI));
+        scores.buttonPersonal = At(Make.Button("Personal", t, "Personal", ui.ButtonScoresLocal), -120f, 260f).GetComponent<ButtonUI>();
+        scores.buttonGlobal = At(Make.Button("Global", t, "Global", ui.ButtonScoresGlobal), 120f, 260f).GetComponent<ButtonUI>();
+        Transform titles = At(Make.Ui("RowTitles", t).transform, 0f, 210f);
+        At(Make.Text("RankTitle", titles, "Rank"), -300f, 0f);
+        scores.rowTitle = Make.Text("RowTitle", titles, "Date");
+        At(Make.Text("ScoreTitle", titles, "Score"), 300f, 0f);
+        GameObject spinner = scores.loadingSpinner = Make.Hidden("LoadingSpinner", t, typeof(SpinnerUI));
+        At(spinner.transform, 0f, 180f);
         spinner.GetComponent<SpinnerUI>().spinner = (RectTransform)Make.Image("SpinnerIcon", spinner.transform).transform;
         spinner.GetComponent<SpinnerUI>().speed = 180f;
-        scores.loadingFailed = Make.Hidden("LoadFailed", t, typeof(TextMeshProUGUI));
-        scores.loadingFailed.GetComponent<TextMeshProUGUI>().text = "Could not load the scores";
-        scores.rowRoot = Make.Ui("Rows", t).transform;
+        scores.loadingFailed = Make.Hidden("LoadingFailed", t, typeof(Image));
+        At(scores.loadingFailed.transform, 0f, 180f);
+        Make.Text("LoadingFailedText", scores.loadingFailed.transform, "Could not load the online scores.");
+        scores.rowRoot = At(Make.Ui("Rows", t).transform, 0f, 170f);
         scores.rowCount = 10;
         scores.rowHeight = 40f;
-        scores.rowOdd = new Color(0f, 0f, 0f, 0.2f);
-        scores.rowEven = new Color(0f, 0f, 0f, 0.1f);
-        scores.rowCurrent = new Color(1f, 0.77f, 0f, 0.3f);
+        scores.scrollFrame = At(Make.Ui("ScrollFrame", t).transform, 500f, 0f).gameObject;
+        scores.scrollUp = At(IconButton("ScrollUp", scores.scrollFrame.transform, scores.ScrollGlobalUp), 0f, 150f).GetComponent<ButtonUI>();
+        scores.scrollDown = At(IconButton("ScrollDown", scores.scrollFrame.transform, scores.ScrollGlobalDown), 0f, -150f).GetComponent<ButtonUI>();
+        scores.rowOdd = new Color(0.16f, 0.16f, 0.2f);
+        scores.rowEven = new Color(0.2f, 0.2f, 0.25f);
+        scores.rowCurrent = new Color(0.45f, 0.3f, 0f);
         scores.scoreTop = new Color(1f, 0.77f, 0f);
         scores.scoreCurrent = Color.white;
-        scores.scoreNormal = new Color(0.9f, 0.9f, 0.9f);
+        scores.scoreNormal = new Color(0.85f, 0.85f, 0.85f);
         scores.scoreEmpty = new Color(0.5f, 0.5f, 0.5f);
 
+        // The row prefab; the HUD's Score text is hidden while the game-over panel shows.
         GameObject row = Make.Ui("ScoreRow", null, typeof(Image), typeof(ScoreRowUI));
+        row.GetComponent<Image>().sprite = Make.Sprite("scoreRow");
         ScoreRowUI rowUI = row.GetComponent<ScoreRowUI>();
+        rowUI.rank = At(Make.Text("Rank", row.transform, "--"), -300f, 0f);
+        rowUI.heading = Make.Text("Heading", row.transform, "--");
+        rowUI.score = At(Make.Text("Score", row.transform, "--"), 300f, 0f);
         rowUI.background = row.GetComponent<Image>();
         rowUI.rectTransform = (RectTransform)row.transform;
-        rowUI.rank = Make.Text("RowRank", row.transform, "--");
-        rowUI.heading = Make.Text("RowName", row.transform, "--");
-        rowUI.score = Make.Text("RowScore", row.transform, "--");
         scores.rowPrefab = Make.Prefab(row);
         return scores;
     }
 
     /// <summary>A label and the count next to it; returns the count.</summary>
-    static TextMeshProUGUI Stat(string name, string label, Transform parent)
+    static TextMeshProUGUI Stat(string name, string label, Transform parent, float y)
     {
-        Make.Text(name + "Label", parent, label);
-        return Make.Text(name + "Count", parent, "0");
+        At(Make.Text(name + "Label", parent, label), -100f, y);
+        return At(Make.Text(name + "Count", parent, "0"), 100f, y);
+    }
+
+    /// <summary>Places a UI object on its parent and returns it.</summary>
+    static T At<T>(T ui, float x, float y) where T : Component
+    {
+        ((RectTransform)ui.transform).anchoredPosition = new Vector2(x, y);
+        return ui;
     }
 
     /// <summary>A button without a label whose child image is the ButtonUI icon.</summary>
