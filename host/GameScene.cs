@@ -270,45 +270,45 @@ public static class GameScene
         // Laid out on a 1920 x 1080 canvas around its centre; `show` lists siblings top to bottom.
         // The heads-up display: three taps on the score frame show the frame rate.
         GameObject scoreFrame = Make.Ui("ScoreFrame", c, typeof(Image), typeof(Button));
-        At(scoreFrame.transform, 0f, 480f);
+        Make.At(scoreFrame.transform, 0f, 480f);
         scoreFrame.GetComponent<Button>().onClick.AddListener(ui.ButtonFPS);
         ui.scoreFrame = scoreFrame;
-        ui.scoreText = At(Make.Text("Score", scoreFrame.transform, "Score: 0"), 0f, 15f);
-        ui.streakText = At(Make.Text("Streak", scoreFrame.transform, "0 streak"), 0f, -15f);
+        ui.scoreText = Make.At(Make.Text("Score", scoreFrame.transform, "Score: 0"), 0f, 15f);
+        ui.streakText = Make.At(Make.Text("Streak", scoreFrame.transform, "0 streak"), 0f, -15f);
         ui.streakColorBase = Color.white;
         ui.streakColorFlash = new Color(1f, 0.77f, 0f);
         ui.streakFlashRate = 0.25f;
         ui.fpsText = Make.Hidden("FPS", c, typeof(TextMeshProUGUI), typeof(FPSCounterUI));
-        At(ui.fpsText.transform, -880f, 480f);
-        ui.fuelFrame = At(Make.Image("FuelFrame", c), 0f, 420f);
+        Make.At(ui.fpsText.transform, -880f, 480f);
+        ui.fuelFrame = Make.At(Make.Image("FuelFrame", c), 0f, 420f);
         ui.fuelBar = Make.Image("FuelBar", ui.fuelFrame.transform);
         ui.lowFuel = 5;
         ui.flashRate = 0.3f;
         ui.flashColor = new Color(1f, 0.2f, 0.1f);
-        ui.pauseButton = At(IconButton("Pause", c, ui.ButtonPause), 880f, 480f).gameObject;
-        ui.soundButton = At(IconButton("Sound", c, ui.ButtonSound), 880f, 400f).gameObject;
+        ui.pauseButton = Make.At(Make.IconButton("Pause", c, ui.ButtonPause), 880f, 480f).gameObject;
+        ui.soundButton = Make.At(Make.IconButton("Sound", c, ui.ButtonSound), 880f, 400f).gameObject;
         ui.soundImage = ui.soundButton.GetComponent<ButtonUI>().icon;
         ui.soundImages = new[] { Make.Sprite("soundNone"), Make.Sprite("soundMinimal"), Make.Sprite("soundFull") };
 
         // Pause panel.
         ui.pause = Make.Hidden("PausePanel", c);
-        At(Make.Text("PauseTitle", ui.pause.transform, "Paused"), 0f, 120f);
-        At(Make.Button("Resume", ui.pause.transform, "Resume", ui.ButtonResume), 0f, 40f);
-        At(Make.Button("Restart", ui.pause.transform, "Restart", ui.ButtonRestart), 0f, -40f);
-        At(Make.Button("Quit", ui.pause.transform, "Quit", ui.ButtonQuit), 0f, -120f);
+        Make.At(Make.Text("PauseTitle", ui.pause.transform, "Paused"), 0f, 120f);
+        Make.At(Make.Button("Resume", ui.pause.transform, "Resume", ui.ButtonResume), 0f, 40f);
+        Make.At(Make.Button("Restart", ui.pause.transform, "Restart", ui.ButtonRestart), 0f, -40f);
+        Make.At(Make.Button("Quit", ui.pause.transform, "Quit", ui.ButtonQuit), 0f, -120f);
 
         // Game-over panel: a results tab and a scores tab; never shown with the pause panel.
         GameObject over = ui.gameOver = Make.Hidden("GameOver", c);
         Transform o = over.transform;
-        At(Make.Text("GameOverTitle", o, "Game Over"), 0f, 420f);
-        ui.resultsButton = At(Make.Button("Results", o, "Results", ui.ButtonResults), -120f, 340f).GetComponent<ButtonUI>();
-        ui.scoresButton = At(Make.Button("HighScores", o, "High Scores", ui.ButtonHighScores), 120f, 340f).GetComponent<ButtonUI>();
+        Make.At(Make.Text("GameOverTitle", o, "Game Over"), 0f, 420f);
+        ui.resultsButton = Make.At(Make.Button("Results", o, "Results", ui.ButtonResults), -120f, 340f).GetComponent<ButtonUI>();
+        ui.scoresButton = Make.At(Make.Button("HighScores", o, "High Scores", ui.ButtonHighScores), 120f, 340f).GetComponent<ButtonUI>();
         GameObject results = ui.gameOverResults = Make.Ui("ResultsPanel", o);
         ui.mangoCount = Stat("Mango", "Mangoes", results.transform, 200f);
         ui.shieldCount = Stat("Shield", "Shields", results.transform, 140f);
         ui.clockCount = Stat("Clock", "Time", results.transform, 80f);
         ui.scoreCount = Stat("Score", "Score", results.transform, 20f);
-        ui.tipText = At(Make.Text("Tip", results.transform, ""), 0f, -80f);
+        ui.tipText = Make.At(Make.Text("Tip", results.transform, ""), 0f, -80f);
         ui.tips = new[]
         {
             "Jump again in the air for a double jump.",
@@ -317,9 +317,11 @@ public static class GameScene
             "Take mangoes one after another to build a streak.",
             "Tap the critter when it runs by."
         };
-        ui.gameOverScores = MakeScores(o, ui);
-        At(Make.Button("Restart", o, "Restart", ui.ButtonRestart), -120f, -420f);
-        At(Make.Button("Quit", o, "Quit", ui.ButtonQuit), 120f, -420f);
+        // The scores tab is left switched on inside the hidden panel, so its Awake runs when the panel
+        // first shows, before a posted score's answer is parked on it.
+        ui.gameOverScores = Make.Scores(Make.Ui("GameOverScores", o, typeof(ScoreUI)).GetComponent<ScoreUI>(), ui.ButtonScoresLocal, ui.ButtonScoresGlobal);
+        Make.At(Make.Button("Restart", o, "Restart", ui.ButtonRestart), -120f, -420f);
+        Make.At(Make.Button("Quit", o, "Quit", ui.ButtonQuit), 120f, -420f);
 
         GameObject popup = Make.Ui("AchievementPopup", c, typeof(Image), typeof(AudioSource), typeof(AchievementPopupUI));
         popup.GetComponent<AudioSource>().clip = Make.Clip("achievement");
@@ -334,72 +336,11 @@ public static class GameScene
         return ui;
     }
 
-    /// <summary>The local and online score tables, as on the menu.</summary>
-    static ScoreUI MakeScores(Transform parent, GameUI ui)
-    {
-        ScoreUI scores = Make.Hidden("GameOverScores", parent, typeof(ScoreUI)).GetComponent<ScoreUI>();
-        Transform t = scores.transform;
-        scores.buttonPersonal = At(Make.Button("Personal", t, "Personal", ui.ButtonScoresLocal), -120f, 260f).GetComponent<ButtonUI>();
-        scores.buttonGlobal = At(Make.Button("Global", t, "Global", ui.ButtonScoresGlobal), 120f, 260f).GetComponent<ButtonUI>();
-        Transform titles = At(Make.Ui("RowTitles", t).transform, 0f, 210f);
-        At(Make.Text("RankTitle", titles, "Rank"), -300f, 0f);
-        scores.rowTitle = Make.Text("RowTitle", titles, "Date");
-        At(Make.Text("ScoreTitle", titles, "Score"), 300f, 0f);
-        GameObject spinner = scores.loadingSpinner = Make.Hidden("LoadingSpinner", t, typeof(SpinnerUI));
-        At(spinner.transform, 0f, 180f);
-        spinner.GetComponent<SpinnerUI>().spinner = (RectTransform)Make.Image("SpinnerIcon", spinner.transform).transform;
-        spinner.GetComponent<SpinnerUI>().speed = 180f;
-        scores.loadingFailed = Make.Hidden("LoadingFailed", t, typeof(Image));
-        At(scores.loadingFailed.transform, 0f, 180f);
-        Make.Text("LoadingFailedText", scores.loadingFailed.transform, "Could not load the online scores.");
-        scores.rowRoot = At(Make.Ui("Rows", t).transform, 0f, 170f);
-        scores.rowCount = 10;
-        scores.rowHeight = 40f;
-        scores.scrollFrame = At(Make.Ui("ScrollFrame", t).transform, 500f, 0f).gameObject;
-        scores.scrollUp = At(IconButton("ScrollUp", scores.scrollFrame.transform, scores.ScrollGlobalUp), 0f, 150f).GetComponent<ButtonUI>();
-        scores.scrollDown = At(IconButton("ScrollDown", scores.scrollFrame.transform, scores.ScrollGlobalDown), 0f, -150f).GetComponent<ButtonUI>();
-        scores.rowOdd = new Color(0.16f, 0.16f, 0.2f);
-        scores.rowEven = new Color(0.2f, 0.2f, 0.25f);
-        scores.rowCurrent = new Color(0.45f, 0.3f, 0f);
-        scores.scoreTop = new Color(1f, 0.77f, 0f);
-        scores.scoreCurrent = Color.white;
-        scores.scoreNormal = new Color(0.85f, 0.85f, 0.85f);
-        scores.scoreEmpty = new Color(0.5f, 0.5f, 0.5f);
-
-        // The row prefab; the HUD's Score text is hidden while the game-over panel shows.
-        GameObject row = Make.Ui("ScoreRow", null, typeof(Image), typeof(ScoreRowUI));
-        row.GetComponent<Image>().sprite = Make.Sprite("scoreRow");
-        ScoreRowUI rowUI = row.GetComponent<ScoreRowUI>();
-        rowUI.rank = At(Make.Text("Rank", row.transform, "--"), -300f, 0f);
-        rowUI.heading = Make.Text("Heading", row.transform, "--");
-        rowUI.score = At(Make.Text("Score", row.transform, "--"), 300f, 0f);
-        rowUI.background = row.GetComponent<Image>();
-        rowUI.rectTransform = (RectTransform)row.transform;
-        scores.rowPrefab = Make.Prefab(row);
-        return scores;
-    }
-
     /// <summary>A label and the count next to it; returns the count.</summary>
     static TextMeshProUGUI Stat(string name, string label, Transform parent, float y)
     {
-        At(Make.Text(name + "Label", parent, label), -100f, y);
-        return At(Make.Text(name + "Count", parent, "0"), 100f, y);
-    }
-
-    /// <summary>Places a UI object on its parent and returns it.</summary>
-    static T At<T>(T ui, float x, float y) where T : Component
-    {
-        ((RectTransform)ui.transform).anchoredPosition = new Vector2(x, y);
-        return ui;
-    }
-
-    /// <summary>A button without a label whose child image is the ButtonUI icon.</summary>
-    static Button IconButton(string name, Transform parent, UnityEngine.Events.UnityAction onClick)
-    {
-        Button button = Make.Button(name, parent, null, onClick);
-        button.gameObject.layer = 6;
-        button.GetComponent<ButtonUI>().icon = Make.Image(name + "Icon", button.transform);
-        return button;
+        Make.At(Make.Text(name + "Label", parent, label), -100f, y);
+        return Make.At(Make.Text(name + "Count", parent, "0"), 100f, y);
     }
 
     /// <summary>A tutorial hint: hidden once it scrolls past x -3 or after 30 s.</summary>

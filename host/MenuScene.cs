@@ -91,7 +91,7 @@ public static class MenuScene
 
         menu.smallHeader = Make.Hidden("SmallHeader", root, typeof(Image));
         Transform header = menu.smallHeader.transform;
-        IconButton("Back", header, menu.ButtonBack);
+        Make.IconButton("Back", header, menu.ButtonBack);
         menu.smallHeaderText = Make.Text("HeaderTitle", header, "");
         menu.smallHeaderPlatform = Make.Image("HeaderPlatform", header);
         menu.smallHeaderName = Make.Text("HeaderName", header, "");
@@ -125,8 +125,8 @@ public static class MenuScene
         menu.quitButton = menu.commonButtons.GetChild(common.Length - 1).gameObject;
 
         menu.socials = Make.Ui("Socials", root);
-        IconButton("Instagram", menu.socials.transform, menu.ButtonInstagram);
-        IconButton("Web", menu.socials.transform, menu.ButtonWeb);
+        Make.IconButton("Instagram", menu.socials.transform, menu.ButtonInstagram);
+        Make.IconButton("Web", menu.socials.transform, menu.ButtonWeb);
     }
 
     static SettingsUI SettingsPage(Transform root)
@@ -167,56 +167,10 @@ public static class MenuScene
 
     static ScoreUI ScoresPage(MainMenuUI menu, Transform root)
     {
-        GameObject page = Make.Hidden("ScoresPage", root, typeof(ScoreUI));
-        ScoreUI ui = page.GetComponent<ScoreUI>();
-        Transform t = page.transform;
-
-        ui.buttonPersonal = Make.Button("Personal", t, "Personal", menu.ButtonScoresLocal).GetComponent<ButtonUI>();
-        ui.buttonGlobal = Make.Button("Global", t, "Global", menu.ButtonScoresGlobal).GetComponent<ButtonUI>();
-
-        GameObject titles = Make.Ui("RowTitles", t);
-        Make.Text("RankTitle", titles.transform, "Rank");
-        ui.rowTitle = Make.Text("RowTitle", titles.transform, "Date");
-        Make.Text("ScoreTitle", titles.transform, "Score");
-        ui.rowRoot = Make.Ui("Rows", t).transform;
-        ui.rowCount = 10;
-        ui.rowHeight = 40;
-        ui.rowPrefab = ScoreRowPrefab();
-
-        ui.scrollFrame = Make.Ui("ScrollFrame", t);
-        ui.scrollUp = IconButton("ScrollUp", ui.scrollFrame.transform, ui.ScrollGlobalUp).GetComponent<ButtonUI>();
-        ui.scrollDown = IconButton("ScrollDown", ui.scrollFrame.transform, ui.ScrollGlobalDown).GetComponent<ButtonUI>();
-
-        ui.loadingSpinner = Make.Hidden("LoadingSpinner", t, typeof(SpinnerUI));
-        SpinnerUI spinner = ui.loadingSpinner.GetComponent<SpinnerUI>();
-        spinner.spinner = (RectTransform)Make.Image("SpinnerIcon", ui.loadingSpinner.transform).transform;
-        spinner.speed = 180;
-        ui.loadingFailed = Make.Hidden("LoadingFailed", t, typeof(Image));
-        Make.Text("LoadingFailedText", ui.loadingFailed.transform, "Could not load the online scores.");
-
-        Make.Button("ResetScores", t, "Reset scores", menu.ButtonScoresReset);
-
-        ui.rowOdd = new Color(0.16f, 0.16f, 0.2f);
-        ui.rowEven = new Color(0.2f, 0.2f, 0.25f);
-        ui.rowCurrent = new Color(0.45f, 0.3f, 0f);
-        ui.scoreTop = new Color(1f, 0.77f, 0f);
-        ui.scoreCurrent = Color.white;
-        ui.scoreNormal = new Color(0.85f, 0.85f, 0.85f);
-        ui.scoreEmpty = new Color(0.5f, 0.5f, 0.5f);
+        ScoreUI ui = Make.Hidden("ScoresPage", root, typeof(ScoreUI)).GetComponent<ScoreUI>();
+        Make.Scores(ui, menu.ButtonScoresLocal, menu.ButtonScoresGlobal);
+        Make.At(Make.Button("ResetScores", ui.transform, "Reset scores", menu.ButtonScoresReset), 0f, -300f);
         return ui;
-    }
-
-    static GameObject ScoreRowPrefab()
-    {
-        GameObject row = Make.Ui("ScoreRow", null, typeof(Image), typeof(ScoreRowUI));
-        row.GetComponent<Image>().sprite = Make.Sprite("scoreRow");
-        ScoreRowUI ui = row.GetComponent<ScoreRowUI>();
-        ui.rank = Make.Text("Rank", row.transform, "--");
-        ui.heading = Make.Text("Heading", row.transform, "--");
-        ui.score = Make.Text("Score", row.transform, "--");
-        ui.background = row.GetComponent<Image>();
-        ui.rectTransform = (RectTransform)row.transform;
-        return Make.Prefab(row);
     }
 
     static AchievementUI AchievementsPage(Transform root)
@@ -300,15 +254,5 @@ public static class MenuScene
         Transform row = Make.Ui(name, parent).transform;
         Make.Text(name + "Label", row, label);
         return row;
-    }
-
-    /// <summary>A button without a label: a child image is its ButtonUI icon.</summary>
-    static Button IconButton(string name, Transform parent, UnityAction onClick)
-    {
-        Button button = Make.Button(name, parent, null, onClick);
-        ButtonUI ui = button.GetComponent<ButtonUI>();
-        ui.icon = Make.Image(name + "Icon", button.transform);
-        ui.icon.color = ui.iconNormal;
-        return button;
     }
 }

@@ -107,4 +107,34 @@ public class OnlineTests : IDisposable
         Host.Run("click Back", "click Settings", "toggle Sharing", "toggle Sharing", "click ResetYes");
         Assert.DoesNotContain("Alice", Page(0, id));
     }
+
+    [Fact]
+    public void AFinishedRunPostsItsScoreAndGameOverGlobalShowsItsPage()
+    {
+        Play.Run(share: true);
+        for (int i = 1; i <= 12; i++)
+        {
+            Post("other", "Player" + i, i * 5);
+        }
+        Host.Run("wait 5");
+        Assert.Contains("\"score\":10", Page(1, "other"));
+
+        string shown = Host.Run("click HighScores", "click Global", "show");
+        Assert.Contains("Rank: 11 (bold)", shown);
+        Assert.Contains("Heading: Alice (bold)", shown);
+        Assert.Contains("Score: 10 (bold)", shown);
+    }
+
+    [Fact]
+    public void ARefusedPostShowsTheFailureNotice()
+    {
+        int port = ScoreServer.FreePort();
+        using ScoreServer other = new ScoreServer(port, "another secret");
+        other.Start();
+        Point("http://127.0.0.1:" + port);
+        Play.Run(share: true);
+        string shown = Host.Run("wait 5", "click HighScores", "click Global", "show");
+        Assert.Contains("LoadingFailed", shown);
+        Assert.DoesNotContain("Alice", shown);
+    }
 }

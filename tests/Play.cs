@@ -3,10 +3,14 @@ using UnityEngine;
 /// <summary>Starts a run from the menu, as `click Play` does, and reaches into the Game scene.</summary>
 public static class Play
 {
-    /// <summary>A fresh start with a named account, then Play: the Game scene is built and awake, its Start is next frame.</summary>
-    public static World Run(int seed = 1)
+    /// <summary>
+    /// A fresh start with a named account, sharing scores or not, then Play: the Game scene is
+    /// built and awake, its Start is next frame.
+    /// </summary>
+    public static World Run(int seed = 1, bool share = false)
     {
         Fresh.Start(seed);
+        PlayerPrefs.SetInt("shareScores", share ? 1 : 0);
         Host.LaunchNamed();
         Host.Run("click Play");
         return World;
