@@ -192,7 +192,7 @@ public class GameTests
     {
         Play.Run();
         Assert.Contains("SpaceHint(Clone)", Host.Run("wait 0.1", "show"));
-        Host.Run("wait 4.35", "key space", "wait 1.5");
+        Host.Run("wait 4.5", "key space", "wait 1.5");
         Assert.Equal(2, Settings.Instance.TutorialStep);
         Assert.True(Play.Until(() => Host.Find("GameOver") != null));
         Assert.Equal(2, PlayerPrefs.GetInt("tutorial"));
