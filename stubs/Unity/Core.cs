@@ -102,10 +102,6 @@ namespace UnityEngine
 
         public int layer;
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         /// <summary>Listing typeof(RectTransform) gives a UI object; the other types are added as components.</summary>
         public GameObject(string name, params Type[] types)
         {
@@ -246,8 +242,6 @@ namespace UnityEngine
     public class Behaviour : Component
     {
         public bool enabled = true;
-
-        public bool isActiveAndEnabled => enabled && gameObject.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour
@@ -268,17 +262,6 @@ namespace UnityEngine
             if (coroutine != null)
             {
                 coroutine.done = true;
-            }
-        }
-
-        public void StopAllCoroutines()
-        {
-            foreach (Coroutine c in Engine.coroutines)
-            {
-                if (c.owner == this)
-                {
-                    c.done = true;
-                }
             }
         }
     }

@@ -54,8 +54,6 @@ namespace UnityEngine.Networking
         public string url { get; set; }
         public Result result { get; private set; } = Result.InProgress;
         public DownloadHandler downloadHandler { get; } = new DownloadHandler();
-        public long responseCode { get; private set; }
-        public string error { get; private set; }
 
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
@@ -82,7 +80,7 @@ namespace UnityEngine.Networking
             return url.StartsWith(from, StringComparison.Ordinal) ? rule.Substring(split + 1) + url.Substring(from.Length) : url;
         }
 
-        // Never throws: every outcome ends up in result, error and downloadHandler.
+        // Never throws: every outcome ends up in result and downloadHandler.
         private async Task Exchange(string target)
         {
             HttpResponseMessage response;
@@ -101,9 +99,9 @@ namespace UnityEngine.Networking
                 }
                 response = await _client.SendAsync(request, _abort.Token).ConfigureAwait(false);
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                Finish(Result.ConnectionError, 0, Describe(e), "");
+                Finish(Result.ConnectionError, "");
                 return;
             }
             using (response)
@@ -116,42 +114,27 @@ namespace UnityEngine.Networking
                 }
                 catch (Exception e) when (e is OperationCanceledException || e is HttpRequestException)
                 {
-                    Finish(Result.ConnectionError, code, Describe(e), "");
+                    Finish(Result.ConnectionError, "");
                     return;
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
-                    Finish(Result.DataProcessingError, code, e.Message, "");
+                    Finish(Result.DataProcessingError, "");
                     return;
                 }
                 if (code >= 400)
                 {
-                    Finish(Result.ProtocolError, code, "HTTP/1.1 " + code + " " + response.ReasonPhrase, body);
+                    Finish(Result.ProtocolError, body);
                 }
                 else
                 {
-                    Finish(Result.Success, code, null, body);
+                    Finish(Result.Success, body);
                 }
             }
         }
 
-        private string Describe(Exception e)
+        private void Finish(Result outcome, string body)
         {
-            if (e is OperationCanceledException)
-            {
-                return _abort.IsCancellationRequested ? "Request aborted" : "Request timeout";
-            }
-            if (e is HttpRequestException)
-            {
-                return "Cannot connect to destination host";
-            }
-            return e.Message;
-        }
-
-        private void Finish(Result outcome, long code, string message, string body)
-        {
-            responseCode = code;
-            error = message;
             downloadHandler.text = body;
             result = outcome;
         }

@@ -62,8 +62,7 @@ namespace UnityEngine
     {
         None,
         Space,
-        Escape,
-        Return
+        Escape
     }
 
     public enum TouchPhase
@@ -122,7 +121,5 @@ namespace UnityEngine
         public static float deltaTime => 1f / 60f;
 
         public static float smoothDeltaTime => 1f / 60f;
-
-        public static float time => Engine.frameCount / 60f;
     }
 }

@@ -34,18 +34,12 @@ namespace UnityEngine.Pool
             _maxSize = maxSize;
         }
 
-        // Objects created by the pool and not destroyed, whether in use or not.
-        public int CountAll { get; private set; }
-
-        public int CountInactive => _inactive.Count;
-
         public T Get()
         {
             T element;
             if (_inactive.Count == 0)
             {
                 element = _createFunc();
-                CountAll++;
             }
             else
             {
@@ -74,7 +68,6 @@ namespace UnityEngine.Pool
             }
             else
             {
-                CountAll--;
                 _actionOnDestroy?.Invoke(element);
             }
         }
