@@ -64,7 +64,7 @@ namespace UnityEngine
         {
             if (original is Component component)
             {
-                GameObject copy = Copier.Copy(component.gameObject, out var map);
+                Copier.Copy(component.gameObject, out var map);
                 return (T)map[component];
             }
             return (T)(Object)Copier.Copy((GameObject)(Object)original, out _);
