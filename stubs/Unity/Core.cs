@@ -585,13 +585,7 @@ namespace UnityEngine
         /// <summary>Destroys the current scene and builds the named one; Awake runs once building ends.</summary>
         public static void LoadScene(string name)
         {
-            foreach (GameObject go in _objects.ToArray())
-            {
-                go.DestroyTree();
-            }
-            _objects.Clear();
-            coroutines.Clear();
-            _touching.Clear();
+            ClearScene();
             sceneName = name;
             _building = true;
             try
@@ -606,6 +600,17 @@ namespace UnityEngine
             {
                 AwakeObject(go);
             }
+        }
+
+        static void ClearScene()
+        {
+            foreach (GameObject go in _objects.ToArray())
+            {
+                go.DestroyTree();
+            }
+            _objects.Clear();
+            coroutines.Clear();
+            _touching.Clear();
         }
 
         internal static void RequestScene(string name)
@@ -682,13 +687,7 @@ namespace UnityEngine
         /// <summary>Clears the scene, input and frame count, for a fresh start in the same process.</summary>
         public static void Reset()
         {
-            foreach (GameObject go in _objects.ToArray())
-            {
-                go.DestroyTree();
-            }
-            _objects.Clear();
-            coroutines.Clear();
-            _touching.Clear();
+            ClearScene();
             errors.Clear();
             _pendingScene = null;
             quitRequested = false;
