@@ -63,8 +63,7 @@ public static class GameScene
                 new PickupEntry { prefab = PickupPrefab("ShieldPickup", 0, 5f, shieldHint, 5), probability = 0.1f },
                 new PickupEntry { prefab = PickupPrefab("Mango", 3, 0f, null, 0), probability = 1f }
             },
-            // Two types allowed on cliffs (cliff 0), so Decorations.Generate always finds one unlike
-            // the last that fits any column.
+            // Two types allowed on cliffs (cliff 0), so every column takes one unlike the last.
             decorations = new[] { Decoration("Tree", 4f, 0.3f, 0), Decoration("Bush", 2.5f, 0.2f, 0), Decoration("Stone", 1.5f, 0.2f, 2) }
         };
         world.prefabs = new[]
@@ -114,8 +113,7 @@ public static class GameScene
         ground.cornerOffset = 0.15f;
         ground.depth = 1f;
         // Flat runs of at least 12 columns: in the first tutorial run block 1's forced step then
-        // comes once, at column 5 (x 21), with one space hint; a shorter run would repeat the
-        // forced step, and its hint, on every later column of the block.
+        // comes once, at column 5 (x 21), with one space hint.
         ground.minLength = 12;
         ground.maxStep = 1;
         ground.materialNormal = Make.Material("ground");

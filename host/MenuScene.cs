@@ -245,7 +245,7 @@ public static class MenuScene
         Make.Button("PromoApp", promo, "Get the app", menu.ButtonNutsApp);
         Make.Button("PromoWebsite", promo, "Visit the website", menu.ButtonNutsWebsite);
         Make.Button("PromoLater", promo, "Later", menu.ButtonNutsLater);
-        menu.nutsDescriptions = new[] { "You're getting good! Try our other game, Nuts!" };
+        menu.nutsDescriptions = new[] { "You're getting good! Try our other game, Nuts!", "You're getting good! Get our other game, Nuts, from the app store!" };
     }
 
     /// <summary>A settings row: a UI object with a label, for the widget put in it.</summary>

@@ -59,17 +59,20 @@ public class Decorations : MonoBehaviour {
 				// convert to local coordinate
 				position.x += transform.position.x;
 
-				// guarantee alternating type is generated
+				// guarantee alternating type is generated; once every type has been drawn and none
+				// other than the previous one fits this column, the column gets no decoration
 				int type_index = previous;
-				// With only one decoration type, or only cliff-limited types on a cliff column,
-				// this loop cannot exit.
+				int drawn = 0;
 				while (true) {
 					if (type_index != previous) {
 						if (decorations[type_index].cliff == 0) break;
 						if (!ground.IsCliff(ground_index, decorations[type_index].cliff)) break;
 					}
+					if (drawn == (1 << decorations.Length) - 1) { type_index = -1; break; }
 					type_index = Random.Range(0, decorations.Length);
+					drawn |= 1 << type_index;
 				}
+				if (type_index < 0) continue;
 
 				// randomize rotation around y-axis
 				float rotation = Random.Range(decorations[type_index].rotation.x, decorations[type_index].rotation.y);

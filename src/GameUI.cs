@@ -167,9 +167,9 @@ public class GameUI : MonoBehaviour
     {
         // Random tip
         int tip = Random.Range(0, tips.Length);
-        // Picks a tip unlike the previous one; with a single tip this never ends, with none
+        // Picks a tip unlike the previous one when there is more than one; with none
         // Random.Range returns 0 and tips[0] throws.
-        while (tip == _tipIndex)
+        while (tip == _tipIndex && tips.Length > 1)
         {
             tip = Random.Range(0, tips.Length);
         }

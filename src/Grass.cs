@@ -94,7 +94,7 @@ public class Grass : MonoBehaviour {
 				// clamp
 				if (point.x > width) point.x = width + Random.Range(-radius_half, 0);
 				else if (point.x < -width) point.x = -width + Random.Range(0, radius_half);
-				int column = Mathf.FloorToInt(point.x);
+				int column = Mathf.Min(Mathf.FloorToInt(point.x), _world.size - 1);
 				float delta = point.x - column;
 				int ground_index = column + _world.size;
 
@@ -143,7 +143,8 @@ public class Grass : MonoBehaviour {
 					Quaternion.AngleAxis(tilt, Vector3.forward),
 					Vector3.one * scale
 				);
-				// ground_index is always in range because point.x is clamped to the strip width.
+				// ground_index is always in range because point.x is clamped to the strip width
+				// and a blade on its right edge counts to the last column.
 				_grassDensity[ground_index]++;
 				_colors[index] = colors[color];
 				index++;

@@ -148,7 +148,7 @@ public class Ground : MonoBehaviour {
 				// hint at it.
 				if (tutorial <= 1 && block_num == 1) {
 					// tutorial: use maximum step
-					step = maxStep;
+					step = maxStep + _heights[index-1];
 					
 					// tutorial: create jump hint
 					GameObject hint = null;

@@ -321,9 +321,11 @@ public class MainMenuUI : MonoBehaviour, IAuthenticationHandler
         // Promo popup
         if (_settings.ShowNutsPromo())
         {
-            nutsField.text = nutsDescriptions[0];
-            nutsMobile.SetActive(false);
-            nutsNonMobile.SetActive(true);
+            // nutsDescriptions holds the desktop text first and the mobile text second.
+            bool mobile = Platform.IsMobilePlatform();
+            nutsField.text = nutsDescriptions[mobile ? 1 : 0];
+            nutsMobile.SetActive(mobile);
+            nutsNonMobile.SetActive(!mobile);
             nutsPopup.SetActive(true);
         }
     }

@@ -299,7 +299,7 @@ public class Player : MonoBehaviour
         }
 
         // A wall ahead taller than cliffBuffer above the player ends the run; the particles face
-        // left, toward the wall.
+        // right, toward the wall.
         if(front_height - _position.y > cliffBuffer)
         {
             if(_settings.Sound != SoundLevel.None)
@@ -309,7 +309,7 @@ public class Player : MonoBehaviour
 
             if(_settings.RenderQuality != QualityLevel.Low)
             {
-                crashParticles.transform.rotation = Quaternion.LookRotation(Vector3.left);
+                crashParticles.transform.rotation = Quaternion.LookRotation(Vector3.right);
                 crashParticles.Play();
             }
 

@@ -102,12 +102,13 @@ public class ScoreUI : MonoBehaviour
     public void SetInitialFailure()
     {
         // The flag is consumed by the next FillScoresGlobal, which shows the failure once and then
-        // clears it.
+        // clears it; a global view already waiting on the spinner shows it now instead.
         _initialFailure = true;
         _coroutine = null;
         if (loadingSpinner.activeInHierarchy)
         {
             FailedScoresGlobal();
+            _initialFailure = false;
         }
     }
 
@@ -197,7 +198,7 @@ public class ScoreUI : MonoBehaviour
 
     public void SetHighScores(HighScore[] scores, int highlight, int offset, bool local)
     {
-        // Rows are built lazily on first use; ClearScores assumes this has already happened.
+        // Rows are built lazily on first use.
         ConstructRows();
         loadingSpinner.SetActive(false);
         loadingFailed.SetActive(false);
@@ -304,11 +305,11 @@ public class ScoreUI : MonoBehaviour
     }
 
     /// <summary>
-    /// Resets every row to the placeholder look; needs ConstructRows to have run first or
-    /// _scoreRows is null.
+    /// Resets every row to the placeholder look, building the rows first if no view has yet.
     /// </summary>
     void ClearScores()
     {
+        ConstructRows();
         for (int i = 0; i < _scoreRows.Length; i++)
         {
             if (i % 2 == 0)

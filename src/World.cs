@@ -192,8 +192,8 @@ public class World : MonoBehaviour
                 _blockOffsets[j] = blocks[j].transform.position;
             }
 
-            // Blocks 0 and 1 were generated with indices 0 and 1, so the next recycled block
-            // continues from 2.
+            // Blocks 0 and 1 were generated with indices 0 and 1; a recycle raises the count
+            // before generating, so the first recycled block gets index 3.
             _numBlocks = 2;
             if (player != null)
             {
@@ -363,13 +363,12 @@ public class World : MonoBehaviour
                             critter.SetActive(value: true);
                             int critterIndex;
                             // Choosing from Length+1 lets the extra index mean carrying nothing;
-                            // the loop avoids repeating the last choice and needs at least one
-                            // carry object to end.
+                            // the loop avoids repeating the last choice when there is another.
                             do
                             {
                                 critterIndex = Random.Range(0, critterCarry.Length + 1);
                             }
-                            while (critterIndex == _critterIndex);
+                            while (critterIndex == _critterIndex && critterCarry.Length > 0);
                             _critterIndex = critterIndex;
                             for (int i = 0; i < critterCarry.Length; i++)
                             {

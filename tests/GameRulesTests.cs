@@ -145,6 +145,60 @@ public class GameRulesTests
     }
 
     [Fact]
+    public void DecorationsNeverRepeatATypeNorPutACliffLimitedOneOnACliff()
+    {
+        World world = Started();
+        int[] heights = new int[2 * world.size];
+        for (int i = 0; i < heights.Length; i++)
+        {
+            heights[i] = i;
+        }
+        Ground ground = Shaped(world, heights);
+        Decorations decorations = world.blocks[0].decorations;
+        decorations.probabilityBase = 1;
+        // A tree fits anywhere; a stone fits no column of a steady climb.
+        decorations.decorations = new[] { decorations.decorations[0], decorations.decorations[2] };
+        Assert.True(System.Threading.Tasks.Task.Run(() => decorations.Generate(ground)).Wait(10000), "generation hangs");
+
+        List<string> placed = new List<string>();
+        for (int i = 0; i < decorations.transform.childCount; i++)
+        {
+            if (decorations.transform.GetChild(i).gameObject.activeSelf)
+            {
+                placed.Add(decorations.transform.GetChild(i).name);
+            }
+        }
+        Assert.Single(placed);
+        Assert.StartsWith("Tree", placed[0]);
+    }
+
+    [Fact]
+    public void EachTutorialSpaceHintStandsWhereTheGroundStepsUp()
+    {
+        World world = Started();
+        Ground first = world.blocks[0].ground;
+        Ground next = world.blocks[1].ground;
+        next.maxStep = 1;
+        next.minLength = 4;
+        first.Generate(null, 0, 0);
+        next.Generate(first, 1, 0);
+
+        int hints = 0;
+        for (int i = 0; i < next.transform.childCount; i++)
+        {
+            Transform hint = next.transform.GetChild(i);
+            if (hint.name == "SpaceHint(Clone)")
+            {
+                hints++;
+                int column = Mathf.RoundToInt(hint.position.x - next.transform.position.x) + world.size;
+                Assert.Equal(next.Height(column - 1) + 1, next.Height(column));
+            }
+        }
+        // Block 1's safe runs end three times, so it climbs three steps.
+        Assert.Equal(3, hints);
+    }
+
+    [Fact]
     public void PickupsTakeTheFirstEntryWhoseThresholdTheRollReaches()
     {
         World world = Started();

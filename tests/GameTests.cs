@@ -132,14 +132,17 @@ public class GameTests
     [Fact]
     public void RestartByButtonOrBySpaceOnceTheReplayTimeoutIsOver()
     {
-        Play.Run();
+        // With a single tip, every game over still shows it.
+        Play.Run().gameUI.tips = new[] { "Jump." };
         Host.Run("wait 5", "key space", "wait 0.1");
         Assert.NotNull(Host.Find("GameOver"));
         Host.Run("wait 1.5", "key space", "wait 0.1");
         Assert.Null(Host.Find("GameOver"));
         Assert.Contains("Score: Score: 0", Host.Run("show"));
 
-        Host.Run("wait 6", "click Restart", "wait 0.1");
+        Assert.True(System.Threading.Tasks.Task.Run(() => Host.Run("wait 6")).Wait(30000), "the second game over hangs");
+        Assert.Contains("Tip: <b>tip:</b> Jump.", Host.Run("show"));
+        Host.Run("click Restart", "wait 0.1");
         Assert.Null(Host.Find("GameOver"));
     }
 
@@ -217,6 +220,8 @@ public class GameTests
     public void TheCritterCrossesAndATapOnItPlaysItsParticles()
     {
         World world = Play.Calm();
+        // A critter with nothing to carry still comes back.
+        world.critterCarry = new GameObject[0];
         Assert.True(Play.Until(() => Host.Find("Critter") != null));
         Vector3 at = world.critter.transform.position;
         Host.Run(string.Format(System.Globalization.CultureInfo.InvariantCulture, "tap {0} {1}", at.x + 3, at.y));
@@ -224,5 +229,7 @@ public class GameTests
         at = world.critter.transform.position;
         Host.Run(string.Format(System.Globalization.CultureInfo.InvariantCulture, "tap {0} {1}", at.x, at.y));
         Assert.Contains("particles playing", Host.Run("where Critter"));
+        Assert.True(Play.Until(() => Host.Find("Critter") == null));
+        Assert.True(System.Threading.Tasks.Task.Run(() => Assert.True(Play.Until(() => Host.Find("Critter") != null))).Wait(30000), "the next crossing hangs");
     }
 }
