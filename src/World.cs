@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Pool;
 using UnityEngine.Rendering;
@@ -100,9 +101,9 @@ public class World : MonoBehaviour
 
         private WorldState _state;
 
-        private System.Collections.Generic.List<GameObject> _annotations;
+        private List<GameObject> _annotations;
 
-        private System.Collections.Generic.Dictionary<GameObject, CountedPool> _pools;
+        private Dictionary<GameObject, CountedPool> _pools;
 
         public Vector3 ColliderInfo => _colliderInfo;
 
@@ -145,11 +146,11 @@ public class World : MonoBehaviour
         {
             // 9999 stands in for a finished tutorial, so the early-tutorial slowdown below never
             // applies when the tutorial is off.
-            int num = (showTutorial ? _settings.TutorialStep : 9999);
+            int tutorial = showTutorial ? _settings.TutorialStep : 9999;
             _currentSpeed = speed;
             _currentSpeedVelocity = speedVelocity;
             // During the first four tutorial steps the run starts 0.75 slower.
-            if (num < 4)
+            if (tutorial < 4)
             {
                 _currentSpeed -= 0.75f;
             }
@@ -163,7 +164,7 @@ public class World : MonoBehaviour
             _colliderInfo.z = 2.0f;
             if (critter != null)
             {
-                critter.SetActive(value: false);
+                critter.SetActive(false);
             }
 
             _hasCritter = false;
@@ -171,7 +172,7 @@ public class World : MonoBehaviour
             _critterIndex = -1;
             for (int i = 0; i < _annotations.Count; i++)
             {
-                Object.Destroy(_annotations[i]);
+                Destroy(_annotations[i]);
             }
 
             _annotations.Clear();
@@ -182,11 +183,11 @@ public class World : MonoBehaviour
                 blocks[j].Reset();
                 if (j == 0)
                 {
-                    StartCoroutine(blocks[j].Generate(null, 0, generatePickups, num));
+                    StartCoroutine(blocks[j].Generate(null, 0, generatePickups, tutorial));
                 }
                 else
                 {
-                    StartCoroutine(blocks[j].Generate(blocks[j - 1], 1, generatePickups, num));
+                    StartCoroutine(blocks[j].Generate(blocks[j - 1], 1, generatePickups, tutorial));
                 }
 
                 _blockOffsets[j] = blocks[j].transform.position;
@@ -243,10 +244,10 @@ public class World : MonoBehaviour
             // index from 0 to 2*size.
             for (int i = 0; i < _blockOffsets.Length; i++)
             {
-                float num = position.x - _blockOffsets[i].x;
-                if (!(Mathf.Abs(num) > (float)size))
+                float localX = position.x - _blockOffsets[i].x;
+                if (Mathf.Abs(localX) <= size)
                 {
-                    int density = blocks[i].grass.Density(Mathf.FloorToInt(num) + size);
+                    int density = blocks[i].grass.Density(Mathf.FloorToInt(localX) + size);
                     blocks[i].Jump(position, index, density);
                     break;
                 }
@@ -259,30 +260,30 @@ public class World : MonoBehaviour
         /// </summary>
         public CountedPool PrefabPool(GameObject prefab)
         {
-            if (!_pools.TryGetValue(prefab, out var value))
+            if (!_pools.TryGetValue(prefab, out var countedPool))
             {
-                value = new CountedPool();
-                value.pool = new ObjectPool<GameObject>(() => Instantiate(prefab), OnGet, OnRelease, OnDestroy, collectionCheck: true, prefabPoolSize, 100);
-                value.count = 0;
-                _pools[prefab] = value;
+                countedPool = new CountedPool();
+                countedPool.pool = new ObjectPool<GameObject>(() => Instantiate(prefab), OnGet, OnRelease, OnDestroy, collectionCheck: true, prefabPoolSize, 100);
+                countedPool.count = 0;
+                _pools[prefab] = countedPool;
             }
 
             void OnGet(GameObject obj)
             {
-                    obj.SetActive(value: true);
+                    obj.SetActive(true);
             }
 
             void OnRelease(GameObject obj)
             {
-                    obj.SetActive(value: false);
+                    obj.SetActive(false);
             }
 
             void OnDestroy(GameObject obj)
             {
-                    Object.Destroy(obj);
+                    Destroy(obj);
             }
 
-            return value;
+            return countedPool;
         }
 
         /// <summary>
@@ -293,10 +294,10 @@ public class World : MonoBehaviour
         {
             for (int i = 0; i < _blockOffsets.Length; i++)
             {
-                float num = offset - _blockOffsets[i].x;
-                if (!(Mathf.Abs(num) > (float)size))
+                float localX = offset - _blockOffsets[i].x;
+                if (Mathf.Abs(localX) <= size)
                 {
-                    int index = Mathf.FloorToInt(num) + size;
+                    int index = Mathf.FloorToInt(localX) + size;
                     return blocks[i].ground.Height(index);
                 }
             }
@@ -360,7 +361,7 @@ public class World : MonoBehaviour
                         else if (Random.value < critterChance)
                         {
                             _hasCritter = true;
-                            critter.SetActive(value: true);
+                            critter.SetActive(true);
                             int critterIndex;
                             // Choosing from Length+1 lets the extra index mean carrying nothing;
                             // the loop avoids repeating the last choice when there is another.
@@ -394,38 +395,38 @@ public class World : MonoBehaviour
                         // elapsed.
                         if (position.x > 20f)
                         {
-                            critter.SetActive(value: false);
+                            critter.SetActive(false);
                             _hasCritter = false;
                             _critterTimeout = critterDelay;
                         }
                         else
                         {
-                            float num = Height(position.x) + critterOffset;
+                            float groundHeight = Height(position.x) + critterOffset;
                             // When ground three units ahead rises, the critter drifts in depth
                             // rather than climbing, but only after critterMinimum seconds of life.
-                            if (Height(position.x + 3f) + critterOffset > num && _critterLife > critterMinimum)
+                            if (Height(position.x + 3f) + critterOffset > groundHeight && _critterLife > critterMinimum)
                             {
                                 position.z += critterFade * Time.deltaTime;
                             }
 
                             // Ground rising above the critter despawns it, again only after
                             // critterMinimum, so a fresh spawn is not removed at once.
-                            if (num > position.y && _critterLife > critterMinimum)
+                            if (groundHeight > position.y && _critterLife > critterMinimum)
                             {
-                                critter.SetActive(value: false);
+                                critter.SetActive(false);
                                 _hasCritter = false;
                                 _critterTimeout = critterDelay;
                             }
-                            else if (num < position.y - 0.1f)
+                            else if (groundHeight < position.y - 0.1f)
                             {
                                 // Falling speed grows by 0.15 per second each frame, and the clamp
                                 // stops the critter below the ground or from moving up.
                                 _critterFall -= 0.15f * Time.deltaTime;
-                                position.y = Mathf.Clamp(position.y + _critterFall, num, position.y);
+                                position.y = Mathf.Clamp(position.y + _critterFall, groundHeight, position.y);
                             }
                             else
                             {
-                                position.y = num;
+                                position.y = groundHeight;
                                 _critterFall = 0f;
                             }
 
@@ -444,14 +445,14 @@ public class World : MonoBehaviour
                 }
 
                 // Weather gets the player height, or 0 with no player.
-                float num2 = 0f;
+                float playerHeight = 0f;
                 if (player != null)
                 {
-                    float a = Height(0f);
-                    float b = Height(1f);
+                    float centerHeight = Height(0f);
+                    float frontHeight = Height(1f);
                     // Ground heights at x 0 and 1 are what the player stands on; a false return
                     // ends the run.
-                    if (!player.Tick(a, b, speed))
+                    if (!player.Tick(centerHeight, frontHeight, speed))
                     {
                         _state = WorldState.Over;
                         _replayTimer = replayTimeout;
@@ -471,13 +472,13 @@ public class World : MonoBehaviour
                         return;
                     }
 
-                    num2 = player.transform.position.y;
+                    playerHeight = player.transform.position.y;
                     _colliderInfo.x = 0f;
                     _colliderInfo.y = player.transform.position.y;
                     _colliderInfo.z = 2f;
                 }
 
-                if (weather.Tick(num2))
+                if (weather.Tick(playerHeight))
                 {
                     for (int j = 0; j < blocks.Length; j++)
                     {
@@ -502,14 +503,14 @@ public class World : MonoBehaviour
 
         private void UpdateBlocks()
         {
-            float num = Time.deltaTime * _currentSpeed;
-            int num2 = (showTutorial ? _settings.TutorialStep : 9999);
+            float distance = Time.deltaTime * _currentSpeed;
+            int tutorial = showTutorial ? _settings.TutorialStep : 9999;
             for (int i = 0; i < _blockOffsets.Length; i++)
             {
-                _blockOffsets[i].x -= num;
+                _blockOffsets[i].x -= distance;
                 // A block that has scrolled a full width past the origin jumps two widths ahead;
                 // this assumes exactly two blocks leapfrogging.
-                if (_blockOffsets[i].x <= (0f - _blockWidth))
+                if (_blockOffsets[i].x <= -_blockWidth)
                 {
                     // Each recycle adds the current velocity to speed and then raises the
                     // velocity, so speed grows faster over time; zero velocity leaves it fixed.
@@ -523,7 +524,7 @@ public class World : MonoBehaviour
                     _numBlocks++;
                     // The recycled block is regenerated from the block after it, which now sits
                     // just behind it.
-                    StartCoroutine(blocks[i].Generate(blocks[(i + 1) % blocks.Length], _numBlocks, generatePickups, num2));
+                    StartCoroutine(blocks[i].Generate(blocks[(i + 1) % blocks.Length], _numBlocks, generatePickups, tutorial));
                 }
 
                 blocks[i].transform.position = _blockOffsets[i];
@@ -572,8 +573,8 @@ public class World : MonoBehaviour
                 volume.profile.TryGet<Bloom>(out _bloom);
             }
 
-            _pools = new System.Collections.Generic.Dictionary<GameObject, CountedPool>();
-            _annotations = new System.Collections.Generic.List<GameObject>();
+            _pools = new Dictionary<GameObject, CountedPool>();
+            _annotations = new List<GameObject>();
             _blockOffsets = new Vector3[blocks.Length];
             for (int i = 0; i < blocks.Length; i++)
             {
@@ -581,6 +582,6 @@ public class World : MonoBehaviour
             }
 
             // Block width is twice size, since a block spans size on either side of its offset.
-            _blockWidth = (float)size * 2f;
+            _blockWidth = size * 2f;
         }
 }
