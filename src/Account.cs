@@ -51,8 +51,8 @@ public class Account
             _authenticated = true;
             _underage = false;
             _hasName = PlayerPrefs.HasKey(_NameKey);
-            string @string = PlayerPrefs.GetString(_NameKey, _DefaultName);
-            _name = @string.Substring(0, Math.Min(_MaxNameLength, @string.Length));
+            string storedName = PlayerPrefs.GetString(_NameKey, _DefaultName);
+            _name = storedName.Substring(0, Math.Min(_MaxNameLength, storedName.Length));
             return;
         }
 

@@ -81,10 +81,10 @@ public class Decorations : MonoBehaviour {
 				position.z = decorations[type_index].depth;
 
 				// generate the decoration
-				GameObject grass = (_decorations[_decorationCount++] = _world.PoolAllocate(decorations[type_index].prefab)).instance;
-				grass.transform.position = position;
-				grass.transform.rotation = Quaternion.AngleAxis(rotation, Vector3.up);
-				grass.transform.parent = transform;
+				GameObject decoration = (_decorations[_decorationCount++] = _world.PoolAllocate(decorations[type_index].prefab)).instance;
+				decoration.transform.position = position;
+				decoration.transform.rotation = Quaternion.AngleAxis(rotation, Vector3.up);
+				decoration.transform.parent = transform;
 
 				// adjust probability based, different types have different ranges
 				probability = decorations[type_index].reset;

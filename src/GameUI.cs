@@ -53,7 +53,7 @@ public class GameUI : MonoBehaviour
 
     // Local state
     private AudioSource _audioSource;
-    private Coroutine _mangoFlashCoroutine;
+    private Coroutine _fuelFlashCoroutine;
     private Coroutine _streakFlashCoroutine;
     private World _world;
     private Settings _settings;
@@ -275,16 +275,16 @@ public class GameUI : MonoBehaviour
         // Update local state
         if (player.Fuel < lowFuel)
         {
-            if (_mangoFlashCoroutine == null)
+            if (_fuelFlashCoroutine == null)
             {
-                _mangoFlashCoroutine = StartCoroutine(FlashFuel());
+                _fuelFlashCoroutine = StartCoroutine(FlashFuel());
             }
         }
-        else if (_mangoFlashCoroutine != null)
+        else if (_fuelFlashCoroutine != null)
         {
-            StopCoroutine(_mangoFlashCoroutine);
+            StopCoroutine(_fuelFlashCoroutine);
             fuelBar.color = Color.white;
-            _mangoFlashCoroutine = null;
+            _fuelFlashCoroutine = null;
         }
     }
 
@@ -371,12 +371,12 @@ public class GameUI : MonoBehaviour
             fuelBar.color = Color.Lerp(flashColor, Color.white, flash / flashRate);
             yield return null;
         }
-        _mangoFlashCoroutine = null;
+        _fuelFlashCoroutine = null;
     }
 
     private void Awake()
     {
-        _mangoFlashCoroutine = null;
+        _fuelFlashCoroutine = null;
         _audioSource = GetComponent<AudioSource>();
         _fpsTap = 0;
         _scoreIndex = -1;

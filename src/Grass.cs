@@ -102,12 +102,12 @@ public class Grass : MonoBehaviour {
 				point.y = ground.Height(ground_index);
 
 				// translate points near obstacles
-				float distance2 = obstacles.DistanceClamped(point.x, point.y);
+				float obstacle_distance = obstacles.DistanceClamped(point.x, point.y);
 				float depth;
 				// Within two units of an obstacle, blade scale, rotation and depth are blended by
 				// proximity, with lerp running from 0 at contact to 1 at distance 2.
-				if (distance2 < 2) {
-					float lerp = distance2 * 0.5f;
+				if (obstacle_distance < 2) {
+					float lerp = obstacle_distance * 0.5f;
 					scale = Mathf.Clamp(
 						scale * Mathf.Lerp(
 							obstacleScale.x, obstacleScale.y, lerp

@@ -27,7 +27,7 @@ public class Platform
 	{
 		int memory = SystemInfo.systemMemorySize;
 		int graphicsMemory = SystemInfo.graphicsMemorySize;
-		int proccessorCount = SystemInfo.processorCount;
+		int processorCount = SystemInfo.processorCount;
 		int processorFrequency = SystemInfo.processorFrequency;
 
 		int score = 0;
@@ -39,7 +39,7 @@ public class Platform
 			score += 1;
 		else
 			score += 2;
-		if (proccessorCount < 4)
+		if (processorCount < 4)
 			score += 1;
 		else
 			score += 2;
@@ -48,7 +48,7 @@ public class Platform
 		else
 			score += 2;
 
-		Debug.Log(string.Format("SCORE={0} [{1} {2} {3} {4}]", score, memory, graphicsMemory, proccessorCount, processorFrequency));
+		Debug.Log(string.Format("SCORE={0} [{1} {2} {3} {4}]", score, memory, graphicsMemory, processorCount, processorFrequency));
 
 		if (score <= 6)
 			return QualityLevel.Medium;
