@@ -170,7 +170,7 @@ public class Achievement
             _progress = _increments;
         }
 
-        _percent = ((double)_progress / (double)_increments) * 100.0;
+        _percent = ((double)_progress / _increments) * 100.0;
         _time = PlayerPrefs.GetInt(string.Format(_UpdateKeyFmt, _localID), 0);
         Debug.Log("Loaded local achievement <" + _localID + "> with progress = <" + _percent + ">");
     }
@@ -246,7 +246,7 @@ public class Achievement
         }
 
         _time = (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds();
-        _percent = ((double)_progress / (double)_increments) * 100.0;
+        _percent = ((double)_progress / _increments) * 100.0;
         if (report)
         {
             if (type == AccountType.Local)

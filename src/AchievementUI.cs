@@ -88,7 +88,7 @@ public class AchievementUI : MonoBehaviour
 			Achievement a = _achievements[i];
 
 			// Row index corresponds to the achievement type so we don't need to search for it
-			AchievementRowUI r = _rows[(int)(a.Type)];
+			AchievementRowUI r = _rows[(int)a.Type];
 			r.icon.sprite = a.Image;
 			r.SetProgress(a.IsCompleted, (float)a.PercentCompleted, a.Time);
 

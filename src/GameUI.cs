@@ -249,7 +249,7 @@ public class GameUI : MonoBehaviour
         streakText.text = string.Format("{0} streak", player.MangoStreak);
 
         // Update fuel bar
-        float fraction = (float)player.Fuel / (float)player.maximumFuel;
+        float fraction = player.Fuel / player.maximumFuel;
         fuelBar.fillAmount = fraction;
 
         // Update local state

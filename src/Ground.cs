@@ -89,8 +89,8 @@ public class Ground : MonoBehaviour {
 	/// value.
 	/// </summary>
 	public int Height(int index, int default_height) {
-		if (index < 0) return (default_height);
-		if (index >= _heights.Length) return (default_height);
+		if (index < 0) return default_height;
+		if (index >= _heights.Length) return default_height;
 		return _heights[index];
 	}
 
@@ -181,7 +181,7 @@ public class Ground : MonoBehaviour {
 		if (tutorial <= 3 && block_num == 1) {
 			GameObject hint = Instantiate(jumpAnnotation);
 			Vector3 location = Vector3.zero;
-			location.y = _heights[(_heights.Length-1)];
+			location.y = _heights[_heights.Length-1];
 			location.x = _world.size + transform.position.x;
 			hint.transform.position = location;
 			hint.transform.parent = transform;
@@ -191,7 +191,7 @@ public class Ground : MonoBehaviour {
 		if (tutorial <= 4 && block_num == 3) {
 			GameObject hint = Instantiate(mangoAnnotation);
 			Vector3 location = Vector3.zero;
-			location.y = _heights[(_heights.Length-1)];
+			location.y = _heights[_heights.Length-1];
 			location.x = _world.size + transform.position.x;
 			hint.transform.position = location;
 			hint.transform.parent = transform;

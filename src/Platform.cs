@@ -71,7 +71,7 @@ public class Platform
 			return;
 
 		// Sanity check: make sure definition list matches AchievementType
-		if (definitions.Length != 17)
+		if (definitions.Length != (int)AchievementType.Count)
 			Debug.LogWarning("Mismatch between achievement count and enum");
 
 		// Define our runtime achievement list
@@ -227,9 +227,9 @@ public class Platform
 			return;
 
 		if (_Account.Type == AccountType.PlayStore)
-			Social.ReportScore((long)high_score.score, "PLAY_LEADERBOARD_ID_PLACEHOLDER", CallbackLeaderboard);
+			Social.ReportScore(high_score.score, "PLAY_LEADERBOARD_ID_PLACEHOLDER", CallbackLeaderboard);
 		else if (_Account.Type == AccountType.GameCenter)
-			Social.ReportScore((long)high_score.score, "sellario.highscores", CallbackLeaderboard);
+			Social.ReportScore(high_score.score, "sellario.highscores", CallbackLeaderboard);
 	}
 
 	// Internal

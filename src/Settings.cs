@@ -247,7 +247,7 @@ public class Settings
 			_renderQuality = (QualityLevel)PlayerPrefs.GetInt(_RenderQualityKey, QualitySettings.GetQualityLevel());
 		}
 
-		_sound = (SoundLevel)PlayerPrefs.GetInt(_SoundKey, 2);
+		_sound = (SoundLevel)PlayerPrefs.GetInt(_SoundKey, (int)SoundLevel.Full);
 
 		_tutorial = PlayerPrefs.GetInt(_TutorialKey, 0);
 
