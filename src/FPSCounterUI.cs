@@ -23,7 +23,7 @@ public class FPSCounterUI : MonoBehaviour
 
     private void Update()
     {
-        // Overwrites the oldest sample; with 60 in the ring, the first 29 frames average against
+        // Overwrites the oldest sample; with 30 in the ring, the first 29 frames average against
         // zeros and read low.
         _frameRateSamples[_averageCounter] = Mathf.RoundToInt(1.0f / Time.smoothDeltaTime);
 

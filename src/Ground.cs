@@ -95,8 +95,8 @@ public class Ground : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Returns 1 when the column drops on the right or is higher than its left, -1 when it rises
-	/// toward a neighbour, and 0 when flat.
+	/// Returns 1 when the column drops on the right or lies below its left, -1 when it rises above
+	/// its left or toward its right, and 0 when flat.
 	/// </summary>
 	public int Corner(int index) {
 		int left = Height(index-1);
